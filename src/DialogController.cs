@@ -86,7 +86,7 @@ public class DialogController
     {
         // Does not move the position. It reports an end only when the target is above 1000 and the
         // answer word is null or empty.
-        DialogueBean bean = dialogInfo.Content[localPosition];
+        ContentInfo bean = dialogInfo.Content[localPosition];
         string nextLocal = dialogInfo.Content[localPosition].Answer[index].To;
         string answer = dialogInfo.Content[localPosition].Answer[index].Word;
         // 判断是否是一个对话结束,大于1000是答案位置

@@ -3,6 +3,8 @@ using UnityEngine;
 using UnityEngine.Networking;
 
 public class EgretGameStateDetection : MonoBehaviour {
+	public static string HTTP_STAT_URL = "https://stats.example:8001";
+
 	private float passedTime;
 	private float delayTime = 60f;
 	// Use this for initialization
@@ -63,7 +65,7 @@ public class EgretGameStateDetection : MonoBehaviour {
         // Reports level 0 until a player exists.
         int level = GameManager.Instance.player != null ? GameManager.Instance.player.MainLevel : 0;
 
-        string url = string.Format("https://stats.example:8001/stat?chanId={0}&act=login&uId={1}&num=1&gameId=1&level={2}", EgretGameChannel.ChannelId, nRandomId, level);
+        string url = string.Format(HTTP_STAT_URL + "/stat?chanId={0}&act=login&uId={1}&num=1&gameId=1&level={2}", EgretGameChannel.ChannelId, nRandomId, level);
         Debug.Log("### LoginStateDetection  :" + url);
         UnityWebRequest request = new UnityWebRequest(url, "POST");
         request.downloadHandler = new DownloadHandlerBuffer();

@@ -102,6 +102,7 @@ public class GameManager
                 Avatars = new List<string>(new string[]{ "0"}),
                 CurrentAvatar = "0",
                 currentTime = new TimeStamp(DateTime.Now),
+                signData = DateTime.MinValue.ToString(),
 
                 boxProgress = 0,
 
@@ -116,7 +117,8 @@ public class GameManager
 
     public void SetPlayerSignIn(int signNum, string signData)
     {
-        
+        player.signNum = signNum;
+        player.signData = signData;
         SaveGame();
     }
 

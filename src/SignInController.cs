@@ -30,7 +30,9 @@ public class SignInController : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-
+        GenerateSignIn();
+        InitSign();
+        UpdateMask();
     }
 
     // Update is called once per frame
