@@ -50,3 +50,44 @@ public static class TestGame
         return ResourceInstance.Instance.AssetRoot + "/AssetsBundle/Android/assetbundle01.ab/" + name;
     }
 }
+
+public static class TestStart
+{
+    /// <summary>The repo's Assets/Game, which the server stand-in serves.</summary>
+    public static string AssetsGameDir()
+    {
+        DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!Directory.Exists(Path.Combine(dir.FullName, "Assets", "Game")))
+        {
+            dir = dir.Parent;
+        }
+        return Path.Combine(dir.FullName, "Assets", "Game");
+    }
+
+    /// <summary>Empties the save folder: no save, no unpacked game, no version files.</summary>
+    public static void CleanSaveDir()
+    {
+        foreach (string dir in Directory.GetDirectories(TestGame.SaveDir)) Directory.Delete(dir, true);
+        foreach (string file in Directory.GetFiles(TestGame.SaveDir)) File.Delete(file);
+    }
+
+    /// <summary>The loading scene as the host builds it; runs frames until the game asks for
+    /// its next scene, whose name it returns (null when none was asked for).</summary>
+    public static string Run(string server)
+    {
+        Engine.Reset();
+        string next = null;
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => next = scene.name;
+        Application.internetReachability = server == null ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+        MainController.GET_VERSION_URL = server + "/";
+        MainController.HTTP_ASSET_URL = server + "/ChatGame";
+        EgretGameStateDetection.HTTP_STAT_URL = server ?? "http://127.0.0.1:9";
+
+        UnityEngine.UI.Scrollbar progress = new GameObject("LoadingProgress").AddComponent<UnityEngine.UI.Scrollbar>();
+        GameObject main = new GameObject("Main");
+        main.AddComponent<ResourceLoader>();
+        main.AddComponent<MainController>().loadingProgress = progress;
+        Engine.RunUntil(() => next != null, 600);
+        return next;
+    }
+}
