@@ -27,7 +27,7 @@ public class Dialog : MonoBehaviour
     public Text Button;
 
     public DialogMessageList MessageList;
-    // 选项按钮，子节点 Text 为选项文字，SelectionAdvertising 为需要看广告的标志
+    // 选项按钮，子节点 Text 为选项文字
     public GameObject[] AnswerButtons;
 
     private float fadeSpeed = 4f;
@@ -92,17 +92,16 @@ public class Dialog : MonoBehaviour
     void ShowAnswers()
     {
         List<AnswerInfo> answers = GameManager.Instance.dialog.GetAnswer();
-        bool needAdvertising = GetUnwatchedAdvertising() != null;
         for (int i = 0; i < AnswerButtons.Length; i++)
         {
-            GameObject answerButton = AnswerButtons[i];
-            answerButton.SetActive(i < answers.Count);
+            AnswerButtons[i].SetActive(i < answers.Count);
             if (i < answers.Count)
             {
-                answerButton.transform.Find("Text").GetComponent<Text>().text = answers[i].Word;
-                answerButton.transform.Find("SelectionAdvertising").gameObject.SetActive(needAdvertising);
+                AnswerButtons[i].transform.Find("Text").GetComponent<Text>().text = answers[i].Word;
             }
         }
+        // 选项需要看广告的标志
+        SelectionAdvertising().SetActive(GetUnwatchedAdvertising() != null);
     }
 
     void HideAnswers()
@@ -111,6 +110,12 @@ public class Dialog : MonoBehaviour
         {
             answerButton.SetActive(false);
         }
+        SelectionAdvertising().SetActive(false);
+    }
+
+    GameObject SelectionAdvertising()
+    {
+        return transform.Find("SelectionAdvertising").gameObject;
     }
 
     /// <summary>
@@ -147,8 +152,7 @@ public class Dialog : MonoBehaviour
         if (uuid != null)
         {
             // 图片广告没看过，选择前先看广告
-            GameObject badge = AnswerButtons[index].transform.Find("SelectionAdvertising").gameObject;
-            GameManager.Instance.DialogButtonRewardAd(badge, uuid, (text, i) => Answer(text, index), () => Debug.Log("选项广告关闭"), word);
+            GameManager.Instance.DialogButtonRewardAd(SelectionAdvertising(), uuid, (text, i) => Answer(text, index), () => Debug.Log("选项广告关闭"), word);
             return;
         }
         Answer(word, index);
@@ -180,11 +184,11 @@ public class Dialog : MonoBehaviour
         DialogController dialog = GameManager.Instance.dialog;
         EndInfo end = dialog.GetEnd();
         dialog.isGoodEnd = end.GoodEnd;
+        EndPanel.SetActive(true);
         Evaluate.text = end.Word;
         Award.GetComponentInChildren<Text>().text = end.GoodEnd ? "+ " + GetCharmNum() : "";
         RewardOffer.SetActive(true);
         Ad_Button.SetActive(true);
-        EndPanel.SetActive(true);
     }
 
     public int GetCharmNum()

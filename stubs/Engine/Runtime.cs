@@ -186,9 +186,9 @@ namespace UnityEngine
             }
             var c = new Coroutine { owner = owner };
             c.stack.Push(routine);
-            coroutines.Add(c);
             c.Advance();
-            if (c.finished) RemoveRef(coroutines, c);
+            // Kept in the order they yielded, so that those waiting as long resume in that order.
+            if (!c.finished) coroutines.Add(c);
             return c;
         }
 
@@ -227,7 +227,13 @@ namespace UnityEngine
             }
             foreach (MonoBehaviour b in behaviours.ToArray()) if (b.started && Runnable(b)) Send(b, "Update");
 
-            foreach (Coroutine c in coroutines.ToArray()) if (!c.finished && c.Ready()) c.Advance();
+            foreach (Coroutine c in coroutines.ToArray())
+            {
+                if (c.finished || !c.Ready()) continue;
+                c.Advance();
+                RemoveRef(coroutines, c);
+                if (!c.finished) coroutines.Add(c);
+            }
             coroutines.RemoveAll(c => c.finished);
 
             foreach (Invocation inv in invokes.ToArray())

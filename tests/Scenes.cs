@@ -1,0 +1,125 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The objects a scene holds that the scripts look up, built as the host would build them
+/// (there are no scene files here). Prefab templates are made with GameObject.CreatePrefab.
+/// </summary>
+public static class Scenes
+{
+    public static GameObject Child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    public static T Child<T>(GameObject parent, string name) where T : Component
+    {
+        return Child(parent, name).AddComponent<T>();
+    }
+
+    public static Texture2D Blank()
+    {
+        return new Texture2D(4, 4);
+    }
+
+    /// <summary>What every scene has: the camera, the tip util with its Tip prefab and the
+    /// GameController with PlayerController and its charm and energy texts.</summary>
+    public static PlayerController Common()
+    {
+        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        GameObject tip = GameObject.CreatePrefab("Tip");
+        Child<Text>(tip, "Text");
+        new GameObject("TipUtil").AddComponent<TipsAnimation>().Tip = tip;
+        GameObject controller = new GameObject("GameController") { tag = Tags.GameController };
+        PlayerController player = controller.AddComponent<PlayerController>();
+        player.charmText = Child<Text>(controller, "Charm");
+        player.energyText = Child<Text>(controller, "Energy");
+        return player;
+    }
+
+    /// <summary>Runs the frames a tip takes to show and gives the newest tip's text (null when
+    /// none shows).</summary>
+    public static string Tip()
+    {
+        Transform tipUtil = GameObject.Find("TipUtil").transform;
+        Engine.RunFrames(31);
+        return tipUtil.childCount > 0 ? tipUtil.GetChild(tipUtil.childCount - 1).GetComponentInChildren<Text>().text : null;
+    }
+
+    static GameObject MessageSide(GameObject message, string side, out Text text, out Text name, out Image avatar)
+    {
+        GameObject root = Child(message, side);
+        root.AddComponent<AudioSource>();
+        avatar = Child<Image>(root, side + "Avatar");
+        name = Child<Text>(root, side + "Name");
+        GameObject bubble = Child(root, side + "Bubble");
+        bubble.AddComponent<Image>();
+        text = Child<Text>(bubble, side + "Text");
+        return root;
+    }
+
+    /// <summary>The chat message prefab, laid out as DialogMessage looks it up: each side holds
+    /// its avatar, name and bubble (with the text), the left side also the picture.</summary>
+    static GameObject MessagePrefab()
+    {
+        GameObject message = GameObject.CreatePrefab("Message");
+        DialogMessage dm = message.AddComponent<DialogMessage>();
+        Text text;
+        GameObject left = MessageSide(message, "Left", out text, out dm.targetName, out dm.TargetAvatar);
+        dm.leftMsg = text.gameObject;
+        MessageSide(message, "Right", out text, out dm.myName, out dm.MyAvatar);
+        dm.rightMsg = text.gameObject;
+        GameObject picture = Child(left, "MsgImage");
+        dm.MsgImage = picture.AddComponent<Image>();
+        picture.AddComponent<Button>();
+        picture.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 300);
+        Child(picture, "Advertising").SetActive(false);
+        picture.SetActive(false);
+        return message;
+    }
+
+    /// <summary>The dialog scene: "Dialog" with its end panel and answer buttons, the chat list,
+    /// the picture background, and what every scene has.</summary>
+    public static Dialog Dialog()
+    {
+        Common();
+        GameObject canvasImage = new GameObject("Canvas_Image");
+        GameObject background = Child(canvasImage, "Background");
+        background.AddComponent<Image>().color = new Color(0, 0, 0, 0);
+        background.SetActive(false);
+
+        GameObject chat = new GameObject("Chat");
+        ScrollRect scroll = chat.AddComponent<ScrollRect>();
+        scroll.viewport = Child(chat, "Viewport").GetComponent<RectTransform>();
+        scroll.viewport.sizeDelta = new Vector2(1080, 1200);
+        scroll.content = Child(chat, "Content").GetComponent<RectTransform>();
+
+        GameObject dialogGO = new GameObject("Dialog");
+        dialogGO.SetActive(false);
+        Dialog dialog = dialogGO.AddComponent<Dialog>();
+        dialog.MessageList = chat.AddComponent<DialogMessageList>();
+        dialog.MessageList.itemPrefab = MessagePrefab();
+        dialog.AnswerButtons = new GameObject[2];
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject button = Child(dialogGO, "Answer" + i);
+            button.AddComponent<Button>();
+            Child<Text>(button, "Text");
+            button.SetActive(false);
+            dialog.AnswerButtons[i] = button;
+        }
+        Child(dialogGO, "SelectionAdvertising").SetActive(false);
+        dialog.EndPanel = Child(dialogGO, "EndPanel");
+        dialog.Evaluate = Child<Text>(dialog.EndPanel, "Evaluate");
+        dialog.Award = Child(dialog.EndPanel, "Award");
+        Child<Text>(dialog.Award, "Text");
+        dialog.RewardOffer = Child(dialog.EndPanel, "RewardOffer");
+        dialog.Ad_Button = Child(dialog.EndPanel, "Ad_Button");
+        dialog.Button = Child<Text>(Child(dialog.EndPanel, "Button"), "Text");
+        dialogGO.AddComponent<DialogClickHandler>();
+        dialogGO.SetActive(true);
+        return dialog;
+    }
+}
