@@ -122,4 +122,109 @@ public static class Scenes
         dialogGO.SetActive(true);
         return dialog;
     }
+
+    /// <summary>Adds T to a new object that stays inactive until its fields are set by
+    /// <paramref name="set"/>, so that its Awake sees them, as a scene's would.</summary>
+    public static T Add<T>(string name, System.Action<T> set) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        T component = go.AddComponent<T>();
+        set(component);
+        go.SetActive(true);
+        return component;
+    }
+
+    /// <summary>The "game" scene's level wheel: the CircleCenter-tagged centre with RotateCircle
+    /// and its collider, LevelController with the level and empty prefabs, CurrentLevel_Text.</summary>
+    public static RotateCircle Wheel()
+    {
+        GameObject level = GameObject.CreatePrefab("LevelPrefab");
+        level.AddComponent<Image>();
+        level.AddComponent<Button>().onClick.AddListener(level.AddComponent<LevelClickHandler>().OnClick);
+        Child<Text>(level, "Level_Text");
+        new GameObject("CurrentLevel_Text").AddComponent<Text>();
+
+        RotateCircle circle = Add<RotateCircle>("CircleCenter", c =>
+        {
+            c.tag = Tags.CircleCenter;
+            c.gameObject.AddComponent<BoxCollider2D>();
+            c.GetComponent<RectTransform>().sizeDelta = new Vector2(1080, 1080);
+            c.sun = GameObject.CreatePrefab("Sun");
+            c.sun.AddComponent<Image>();
+            c.middleLevelTex = c.originalTex = c.noExistTex = Blank();
+            c.sliderTime = 0.2f;
+        });
+        Add<LevelController>("Levels", c =>
+        {
+            c.levelGameObj = level;
+            c.empty = GameObject.CreatePrefab("Empty");
+            c.lockLevelTex = c.unlockLevelTex = Blank();
+        });
+        return circle;
+    }
+
+    /// <summary>The home screen's HUD parts of PlayerController: the box bar, the next-friend
+    /// banner ("NextFriend" with ImageController) and the charm effect ("Charmsty").</summary>
+    public static PlayerController Hud()
+    {
+        PlayerController player = Common();
+        GameObject box = new GameObject("Box");
+        player.BoxImage = Child(box, "BoxImage");
+        player.BoxImage.GetComponent<RectTransform>().sizeDelta = new Vector2(500, 40);
+        player.BoxMask = Child(box, "BoxMask");
+        player.nextFriend = new GameObject("NextFriend");
+        player.nextFriendText = Child<Text>(player.nextFriend, "Text");
+        player.nextFriend.AddComponent<ImageController>().text = player.nextFriendText;
+        GameObject charmsty = new GameObject("Charmsty");
+        Child<Text>(charmsty, "Text");
+        charmsty.AddComponent<CharmAddEffect>();
+        return player;
+    }
+
+    /// <summary>The SignIn-tagged object with SignInController, its CanvasGroup and prefabs: the
+    /// panel with its seven day buttons, the frames, masks and the unlocked avatar.</summary>
+    public static SignInController SignIn()
+    {
+        GameObject panel = GameObject.CreatePrefab("SignInPanel");
+        for (int i = 0; i < 7; i++) Child(panel, "SignIn_Button" + i).AddComponent<Button>();
+        panel.SetActive(false);
+        GameObject unlock = GameObject.CreatePrefab("UnlockAvatar");
+        unlock.AddComponent<Image>();
+        unlock.AddComponent<UnLockAvatar>();
+        return Add<SignInController>("SignInRoot", c =>
+        {
+            c.tag = Tags.SignIn;
+            c.gameObject.AddComponent<CanvasGroup>();
+            c.signIn = panel;
+            c.unlockGO = unlock;
+            c.rewardFrame = GameObject.CreatePrefab("Frame");
+            c.rewardBigFrame = GameObject.CreatePrefab("BigFrame");
+            c.mask = GameObject.CreatePrefab("Mask");
+            c.mask_big = GameObject.CreatePrefab("BigMask");
+        });
+    }
+
+    /// <summary>The menu: the Menu-tagged parent, the home's MenuController with the menu prefab
+    /// (its own MenuController and the two switch buttons), the BGM-tagged music and
+    /// ShockController.</summary>
+    public static MenuController Menu()
+    {
+        Common();
+        new GameObject("MenuParent") { tag = Tags.Menu };
+        GameObject bgm = new GameObject("BGM") { tag = Tags.BGM };
+        bgm.AddComponent<AudioSource>();
+        bgm.AddComponent<MusicController>();
+        GameObject menu = GameObject.CreatePrefab("MenuPrefab");
+        menu.AddComponent<MenuController>();
+        menu.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
+        Child<Image>(menu, "BGM_Button").gameObject.AddComponent<Button>();
+        Child<Image>(menu, "Shock_Button").gameObject.AddComponent<Button>();
+        new GameObject("Shock").AddComponent<ShockController>();
+        GameObject menuButton = new GameObject("MenuButton");
+        menuButton.AddComponent<Button>();
+        MenuController home = menuButton.AddComponent<MenuController>();
+        home.menuPrefab = menu;
+        return home;
+    }
 }
