@@ -46,7 +46,10 @@ public class FriendController : MonoBehaviour
     }
     private void UpdateUnlockFriendsEvent(object UUID)
     {
-        // Text and favor are refreshed before the button is swapped.
+        // The friend counts as unlocked from now on (a video friend keeps its button, so
+        // GenerateTalkButton does not mark it). Text and favor are refreshed before the button is
+        // swapped.
+        GameManager.Instance.friendManager.friends[AvatarAndFriendUtil.GetFriendIndexByUUID(UUID.ToString())].Unlocked = true;
         UpdateFriendData(UUID);
         ChangeFriendButton(UUID);
     }

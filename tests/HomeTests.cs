@@ -133,6 +133,7 @@ public class HomeTests
         gm.player.MainLevel = 3;
         gm.player.boxProgress = 2;
         PlayerController hud = Scenes.Hud();
+        Scenes.Wheel();
         Engine.RunFrames(60);
 
         Assert.Equal(200, hud.BoxMask.GetComponent<RectTransform>().sizeDelta.x, 3);

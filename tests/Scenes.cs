@@ -227,4 +227,54 @@ public static class Scenes
         home.menuPrefab = menu;
         return home;
     }
+
+    static GameObject ButtonPrefab<T>(string name, System.Func<T, UnityEngine.Events.UnityAction> click) where T : Component
+    {
+        GameObject prefab = GameObject.CreatePrefab(name);
+        prefab.AddComponent<Button>().onClick.AddListener(click(prefab.AddComponent<T>()));
+        return prefab;
+    }
+
+    /// <summary>The FriendList scene: the FriendContent-tagged parent, FriendController with the
+    /// row prefab and the seven button templates, GuideCanvas with its mask, and what every scene
+    /// has.</summary>
+    public static FriendController Friends()
+    {
+        Common();
+        new GameObject("FriendContent") { tag = Tags.FriendContent };
+        GameObject row = GameObject.CreatePrefab("FriendRow");
+        Child<Image>(row, "Source");
+        Child<Text>(row, Tags.NickName);
+        Child<Text>(row, Tags.FriendTarget);
+        Child<Text>(Child(row, Tags.favor), Tags.favorText);
+        GameObject[] buttons = new GameObject[7];
+        for (int i = 0; i < 7; i++)
+        {
+            buttons[i] = ButtonPrefab<FriendClickHandler>("FriendButton" + i, h => h.OnClick);
+            Child<Text>(buttons[i], "Text");
+        }
+        GuideViewController guide = Add<GuideViewController>("GuideCanvas", g => g.Mask = Child<HollowOutMask>(g.gameObject, "Mask"));
+        return Add<FriendController>("Friends", c =>
+        {
+            c.friendPrefab = row;
+            c.friendBtns = buttons;
+        });
+    }
+
+    /// <summary>The avatar list: AvatarController on the GameController with the avatar button
+    /// prefab (its Image and Lock) and the selection sign, the AvatarList and CurrentAvatar
+    /// tags.</summary>
+    public static AvatarController Avatars()
+    {
+        Common();
+        new GameObject("AvatarList") { tag = Tags.AvatarList };
+        new GameObject("CurrentAvatar") { tag = Tags.CurrentAvatar }.AddComponent<Image>();
+        GameObject avatar = ButtonPrefab<AvatarClickHandler>("AvatarButton", h => h.OnClick);
+        avatar.GetComponent<AvatarClickHandler>().avatarImage = Child<Image>(avatar, "Image");
+        Child(avatar, "Lock");
+        AvatarController controller = GameObject.Find("GameController").AddComponent<AvatarController>();
+        controller.avatarPrefab = avatar;
+        controller.currentAvatarSign = GameObject.CreatePrefab("Sign");
+        return controller;
+    }
 }
