@@ -7,8 +7,6 @@
 //   GET  /ChatGame/<version>/android/Game.zip     -> zip of assetsGameDir's contents (made at Start)
 //   GET  /ChatGame/<version>/android/version.json -> {"Game.zip":"<lower-case hex MD5 of the zip>"}
 //   POST /stat?chanId=..&uId=..&level=..          -> 200 "ok"; the query is recorded in Stats
-//                                                    (needs Content-Length, e.g. 0, or chunked:
-//                                                    HttpListener answers 411 itself otherwise)
 //   anything else                                 -> 404
 //
 // Usage: Server <port> [assetsGameDir] [version]   (port 0 picks a free port; runs until killed)
@@ -48,8 +46,6 @@ public class AssetServer
 
     public int Port { get; private set; }
 
-    public string Version { get { return version; } }
-
     /// <summary>Lower-case hex MD5 of the served Game.zip (null before Start).</summary>
     public string ZipMd5 { get { return zipMd5; } }
 
@@ -79,15 +75,6 @@ public class AssetServer
     /// <summary>Builds the zip and listens on 127.0.0.1:port (0 = any free port). Returns the port.</summary>
     public int Start(int port)
     {
-        if (listener != null)
-        {
-            throw new InvalidOperationException("AssetServer already started");
-        }
-        if (!Directory.Exists(assetsGameDir))
-        {
-            throw new DirectoryNotFoundException("assets dir not found: " + assetsGameDir);
-        }
-
         using (MemoryStream ms = new MemoryStream())
         {
             ZipFile.CreateFromDirectory(assetsGameDir, ms, CompressionLevel.Optimal, false);
@@ -95,29 +82,10 @@ public class AssetServer
         }
         zipMd5 = Convert.ToHexStringLower(MD5.HashData(zip));
 
-        for (int attempt = 0; ; attempt++)
-        {
-            int p = port != 0 ? port : FreePort();
-            HttpListener l = new HttpListener();
-            l.Prefixes.Add("http://127.0.0.1:" + p + "/");
-            try
-            {
-                l.Start();
-            }
-            catch (HttpListenerException)
-            {
-                l.Close();
-                // A port picked by FreePort can be taken before we bind it; try another.
-                if (port == 0 && attempt < 10)
-                {
-                    continue;
-                }
-                throw;
-            }
-            listener = l;
-            Port = p;
-            break;
-        }
+        Port = port != 0 ? port : FreePort();
+        listener = new HttpListener();
+        listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
+        listener.Start();
 
         HttpListener current = listener;
         loop = new Thread(() => Serve(current));
@@ -188,14 +156,6 @@ public class AssetServer
         lock (sync)
         {
             paths.Add(path);
-        }
-
-        // HttpListener itself answers 411 to a POST that has neither Content-Length nor chunked
-        // encoding (e.g. `curl -X POST` with no data), so such a request is not served here.
-        if (req.HttpMethod == "POST" && req.Headers["Content-Length"] == null && !string.Equals(req.Headers["Transfer-Encoding"], "chunked", StringComparison.OrdinalIgnoreCase))
-        {
-            Write(req.HttpMethod + " " + req.Url.PathAndQuery + " 411 (send Content-Length: 0)");
-            return;
         }
 
         int status = 200;
