@@ -88,16 +88,8 @@ public class DialogTests
     {
         Object.DontDestroyOnLoad(GameObject.Find("TipUtil"));
         Click().Button_Click();
-        Assert.Equal("game", NextScene());
+        Assert.Equal("game", Scenes.NextScene());
         return Scenes.Tip();
-    }
-
-    string NextScene()
-    {
-        string next = null;
-        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => next = scene.name;
-        Engine.RunFrames(1);
-        return next;
     }
 
     [Fact]
@@ -118,7 +110,7 @@ public class DialogTests
         Assert.True(Engine.RunUntil(() => dialog.EndPanel.activeSelf, 300));
         Click().Button_Click();
         Assert.Equal(2, gm.player.MainLevel);
-        Assert.Equal("game", NextScene());
+        Assert.Equal("game", Scenes.NextScene());
     }
 
     [Fact]
@@ -190,7 +182,7 @@ public class DialogTests
         PlayToEnd(2, true, 3);
         Click().Button_Click();
         Assert.Equal(3, gm.player.MainLevel);
-        Assert.Equal("game", NextScene());
+        Assert.Equal("game", Scenes.NextScene());
 
         PlayToEnd(6, true, 5);
         Assert.Equal("等待后续更新", TipAcrossTheSceneLoad());
@@ -319,7 +311,7 @@ public class DialogTests
         Answer(0);
         Assert.True(Engine.RunUntil(() => dialog.EndPanel.activeSelf, 300));
         Click().Button_Click();
-        Assert.Null(NextScene());
+        Assert.Null(Scenes.NextScene());
         Assert.Equal(0, gm.player.MainLevel);
         Assert.Equal(100, gm.player.Energy);
 

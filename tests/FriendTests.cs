@@ -45,11 +45,8 @@ public class FriendTests
 
     string Click(int index)
     {
-        string next = null;
-        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => next = scene.name;
         FriendButton(index).onClick.Invoke();
-        Engine.RunFrames(1);
-        return next;
+        return Scenes.NextScene();
     }
 
     [Fact]
@@ -101,10 +98,7 @@ public class FriendTests
             Scenes.Common();
             gm.dialog.isGoodEnd = true;
             gm.dialog.ToEnd();
-            string next = null;
-            UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => next = scene.name;
-            Engine.RunFrames(1);
-            Assert.Equal("FriendList", next);
+            Assert.Equal("FriendList", Scenes.NextScene());
             if (i == 0)
             {
                 Assert.Equal(5, gm.player.relations["friend_1"].FavorValue);

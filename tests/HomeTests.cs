@@ -12,23 +12,27 @@ public class HomeTests
         return GameObject.Find("Level" + index);
     }
 
+    /// <summary>The home screen's wheel for a new player at mainLevel, after its first frames.</summary>
+    RotateCircle Wheel(int mainLevel)
+    {
+        TestGame.LoadShipped();
+        gm.player.MainLevel = mainLevel;
+        Scenes.Common();
+        RotateCircle circle = Scenes.Wheel();
+        Engine.RunFrames(2);
+        return circle;
+    }
+
     string Click(int index)
     {
-        string next = null;
-        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => next = scene.name;
         Level(index).GetComponent<Button>().onClick.Invoke();
-        Engine.RunFrames(1);
-        return next;
+        return Scenes.NextScene();
     }
 
     [Fact]
     public void WheelUnlocksUpToTheMainLevelAndPlaysAClickedLevel()
     {
-        TestGame.LoadShipped();
-        gm.player.MainLevel = 3;
-        Scenes.Common();
-        RotateCircle circle = Scenes.Wheel();
-        Engine.RunFrames(2);
+        Wheel(3);
 
         Assert.Equal("第4关", GameObject.Find("CurrentLevel_Text").GetComponent<Text>().text);
         Assert.Equal(3, RotateCircle.middleLevelIndex);
@@ -51,21 +55,13 @@ public class HomeTests
     [Fact]
     public void WheelTipsForEnergyAndLevelsPastTheConfiguredOnes()
     {
-        TestGame.LoadShipped();
-        gm.player.MainLevel = 3;
+        Wheel(3);
         gm.player.Energy = Const.LEVEL_NEED_ENERGY - 1;
-        Scenes.Common();
-        Scenes.Wheel();
-        Engine.RunFrames(2);
         Assert.Null(Click(3));
         Assert.Equal("体力不足", Scenes.Tip());
         Assert.Equal("Dialog", Click(2));
 
-        TestGame.LoadShipped();
-        gm.player.MainLevel = 7;
-        Scenes.Common();
-        Scenes.Wheel();
-        Engine.RunFrames(2);
+        Wheel(7);
         Assert.Equal("第7关", GameObject.Find("CurrentLevel_Text").GetComponent<Text>().text);
         Assert.Null(Click(7));
         Assert.Equal("等待后续更新", Scenes.Tip());
@@ -74,11 +70,7 @@ public class HomeTests
     [Fact]
     public void DraggedWheelSettlesOnALevelWithTheSun()
     {
-        TestGame.LoadShipped();
-        gm.player.MainLevel = 3;
-        Scenes.Common();
-        RotateCircle circle = Scenes.Wheel();
-        Engine.RunFrames(2);
+        RotateCircle circle = Wheel(3);
         Vector2 point = new Vector2(100, 100);
         Input.SetTouches(new Touch { position = point, phase = TouchPhase.Began });
         Engine.RunFrames(1);
@@ -98,11 +90,7 @@ public class HomeTests
     [Fact]
     public void WheelAngleRoundsToTheNearLevelWithinItsClamps()
     {
-        TestGame.LoadShipped();
-        gm.player.MainLevel = 10;
-        Scenes.Common();
-        RotateCircle circle = Scenes.Wheel();
-        Engine.RunFrames(1);
+        RotateCircle circle = Wheel(10);
         float angle = LevelController.eachAngle;
         Dictionary<float, int> expected = new Dictionary<float, int>
         {
@@ -115,11 +103,7 @@ public class HomeTests
             Assert.Equal(pair.Value, RotateCircle.middleLevelIndex);
         }
 
-        TestGame.LoadShipped();
-        gm.player.MainLevel = 3;
-        Scenes.Common();
-        circle = Scenes.Wheel();
-        Engine.RunFrames(1);
+        circle = Wheel(3);
         circle.transform.localEulerAngles = new Vector3(0, 0, 6 * angle);
         Engine.RunFrames(1);
         Assert.Equal(3, RotateCircle.middleLevelIndex);

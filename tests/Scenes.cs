@@ -39,6 +39,15 @@ public static class Scenes
         return player;
     }
 
+    /// <summary>Runs one frame and gives the scene loaded at its end (null when none).</summary>
+    public static string NextScene()
+    {
+        string next = null;
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => next = scene.name;
+        Engine.RunFrames(1);
+        return next;
+    }
+
     /// <summary>Runs the frames a tip takes to show and gives the newest tip's text (null when
     /// none shows).</summary>
     public static string Tip()
