@@ -143,13 +143,17 @@ public class SignInAndMenuTests
         {
             Engine.Reset();
             PlayerPrefs.DeleteAll();
-            if (music != null) PlayerPrefs.SetInt("music", music.Value);
+            if (music != null)
+            {
+                PlayerPrefs.SetInt("music", music.Value);
+                PlayerPrefs.SetInt("shock", music.Value);
+            }
             Scenes.Menu().ShowMenu();
             Engine.RunFrames(1);
             Assert.Equal(music != 0, GameObject.FindGameObjectWithTag(Tags.BGM).GetComponent<AudioSource>().enabled);
             Assert.Equal(music ?? 1, PlayerPrefs.GetInt("music"));
-            Assert.True(OpenMenu().openShock);
-            Assert.Equal(1, PlayerPrefs.GetInt("shock"));
+            Assert.Equal(music != 0, OpenMenu().openShock);
+            Assert.Equal(music ?? 1, PlayerPrefs.GetInt("shock"));
         }
     }
 

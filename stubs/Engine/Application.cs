@@ -34,8 +34,9 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        /// <summary>A fixed id unless the host sets another.</summary>
-        public static string deviceUniqueIdentifier { get; set; } = "5f3a1c9e2b7d4a6f8e0c1b2a3d4e5f60";
+        /// <summary>This machine's id (an MD5 of its name) unless the host sets another.</summary>
+        public static string deviceUniqueIdentifier { get; set; } =
+            Convert.ToHexStringLower(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName)));
     }
 
     public static class Screen
