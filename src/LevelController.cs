@@ -198,8 +198,10 @@ public class LevelController : MonoBehaviour
 		}
 
 		InstantiateOneLevel (emptyPrefabList [index], index);
-		InstantiateOneLevel (emptyPrefabList [index - 1], index - 1);
-		InstantiateOneLevel (emptyPrefabList [index - 2], index - 2);
+		if (index >= 1)
+			InstantiateOneLevel (emptyPrefabList [index - 1], index - 1);
+		if (index >= 2)
+			InstantiateOneLevel (emptyPrefabList [index - 2], index - 2);
 
 		for (int i = 1; i <= 2; i++) {
 			if (i + index >= max) {

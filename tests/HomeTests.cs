@@ -68,6 +68,17 @@ public class HomeTests
     }
 
     [Fact]
+    public void WheelAtTheFirstLevelMakesOnlyTheLevelsAhead()
+    {
+        Wheel(0);
+        Assert.True(Level(0).GetComponent<LevelClickHandler>().level.unLock);
+        Assert.False(Level(1).GetComponent<LevelClickHandler>().level.unLock);
+        Assert.False(Level(2).GetComponent<LevelClickHandler>().level.unLock);
+        Assert.Null(Level(3));
+        foreach (string log in Debug.Logs) Assert.DoesNotContain("Exception", log);
+    }
+
+    [Fact]
     public void DraggedWheelSettlesOnALevelWithTheSun()
     {
         RotateCircle circle = Wheel(3);
