@@ -7,17 +7,19 @@ using UnityEngine.UI;
 /// </summary>
 public class AdvertisementController : MonoBehaviour
 {
-    private EgretAd egretAd;
+    private static EgretAd egretAd;
     public GameObject Panel;
     public GameObject ShowBtn;
 
     void Start()
     {
         // The ad component sits on its own new object marked DontDestroyOnLoad, so it outlives
-        // scene changes while this controller does not.
+        // scene changes while this controller does not; a reloaded scene uses the same one.
+        if (egretAd != null)
+        {
+            return;
+        }
         GameObject ad = new GameObject();
-        // Calling Start again, such as on scene reload, creates another persistent ad object each
-        // time.
         DontDestroyOnLoad(ad);
         egretAd = ad.AddComponent<EgretAd>();
         egretAd.Init(1, 5);

@@ -35,6 +35,8 @@ public class AutoAdsorbScrollView : MonoBehaviour, IBeginDragHandler, IEndDragHa
 
     public Texture2D buttonActiveImg;
     public Texture2D buttonInactiveImg;
+    private Sprite activeImgSprite;
+    private Sprite inactiveImgSprite;
 
 
     void Awake()
@@ -146,10 +148,11 @@ public class AutoAdsorbScrollView : MonoBehaviour, IBeginDragHandler, IEndDragHa
         interpolation = 0;
         endMousePos = Input.mousePosition;
         Vector2 dragOffset = endMousePos - beginMousePos;
+        // The offset along the scroll axis: x when horizontal, y when vertical.
+        float dragDistance = isHorizontal ? dragOffset.x : dragOffset.y;
         if (canSlideMultiplePages)
         {
-            // Only the x offset is measured, even when isHorizontal is false.
-            if (Mathf.Abs(dragOffset.x) >= sliderOnePageDistance && Mathf.Abs(dragOffset.x) < sliderMultiPageDistance)
+            if (Mathf.Abs(dragDistance) >= sliderOnePageDistance && Mathf.Abs(dragDistance) < sliderMultiPageDistance)
             {
                 float tempHNormalizedPosition;
                 if (isHorizontal)
@@ -163,15 +166,15 @@ public class AutoAdsorbScrollView : MonoBehaviour, IBeginDragHandler, IEndDragHa
                 FindNearlyPage(tempHNormalizedPosition);
             }
             //the drag distance outside sliderMultiPageDistance, left drag or right drag ,go to the start page or end page
-            else if (Mathf.Abs(dragOffset.x) >= sliderMultiPageDistance)
+            else if (Mathf.Abs(dragDistance) >= sliderMultiPageDistance)
             {
-                // Past the multi-page distance, a drag to the right jumps to the first page and a
-                // drag to the left to the last page.
-                if (dragOffset.x > 0)
+                // Past the multi-page distance, a drag to the right (or up) jumps to the first page
+                // and a drag to the left (or down) to the last page.
+                if (dragDistance > 0)
                 {
                     curPage = 0;
                 }
-                else if (dragOffset.x < 0)
+                else if (dragDistance < 0)
                 {
                     curPage = totalPage - 1;
                 }
@@ -181,7 +184,7 @@ public class AutoAdsorbScrollView : MonoBehaviour, IBeginDragHandler, IEndDragHa
         else
         {
             //the drag distance outside sliderOnePageDistance
-            if (Mathf.Abs(dragOffset.x) >= sliderOnePageDistance)
+            if (Mathf.Abs(dragDistance) >= sliderOnePageDistance)
             {
                 float tempHNormalizedPosition;
                 if (isHorizontal)
@@ -215,10 +218,13 @@ public class AutoAdsorbScrollView : MonoBehaviour, IBeginDragHandler, IEndDragHa
         if(pages.Length == 0 || buttonActiveImg == null || buttonInactiveImg == null)
         return ;
 
-        // New sprites are built on every call; since they are new objects the inequality check
-        // below is always true, so every button is reassigned.
-        Sprite activeImgSprite = Sprite.Create(this.buttonActiveImg, new Rect(0, 0, this.buttonActiveImg.width, this.buttonActiveImg.height), new Vector2(0.5f, 0.5f));
-        Sprite inactiveImgSprite = Sprite.Create(this.buttonInactiveImg, new Rect(0, 0, this.buttonInactiveImg.width, this.buttonInactiveImg.height), new Vector2(0.5f, 0.5f));
+        // The sprites are built on the first call and reused, so the inequality check below
+        // reassigns only the buttons whose image changes.
+        if (activeImgSprite == null)
+        {
+            activeImgSprite = Sprite.Create(this.buttonActiveImg, new Rect(0, 0, this.buttonActiveImg.width, this.buttonActiveImg.height), new Vector2(0.5f, 0.5f));
+            inactiveImgSprite = Sprite.Create(this.buttonInactiveImg, new Rect(0, 0, this.buttonInactiveImg.width, this.buttonInactiveImg.height), new Vector2(0.5f, 0.5f));
+        }
         
         foreach(GameObject page in pages){
           
@@ -324,7 +330,7 @@ public class AutoAdsorbScrollView : MonoBehaviour, IBeginDragHandler, IEndDragHa
 		{
 			scrollRect.verticalNormalizedPosition = Mathf.Lerp(scrollRect.verticalNormalizedPosition, targetNormalizedPosition, this.interpolation);
 		}
-		// Runs every non-drag frame, rebuilding the indicator sprites each time.
+		// Runs every non-drag frame.
 		UpdatePageButtonImage(curPage);
 	}
 

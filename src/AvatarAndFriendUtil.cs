@@ -60,7 +60,7 @@ public class AvatarAndFriendUtil
             Sprite.Create(texture2D, new Rect(0, 0, texture2D.width, texture2D.height), new Vector2(0.5f, 0.5f));
 
         // For now we will assume that the avatar script is attached to the same object or one of its children.
-        var avatarPrefabScript = avatarPrefab.GetComponent<AvatarClickHandler>();
+        var avatarPrefabScript = avatarPrefab.GetComponentInChildren<AvatarClickHandler>();
 
         Image avatarPrefabImage;
 

@@ -129,7 +129,7 @@ public class ConfigInstance {
     }
 
     public DialoguesConfig GetDialogueByUUID(string UUID) {
-        DialoguesConfig dialog = _Dialogues[UUID];
+        _Dialogues.TryGetValue(UUID, out DialoguesConfig dialog);
         if (dialog == null) {
             Debug.LogError("ConfigInstance GetDialogueByUUID error!UUID:" + UUID);
             return null;
@@ -138,7 +138,10 @@ public class ConfigInstance {
     }
 
     public EndInfo GetEndInfo(string ContextUUID, string to) {
-        EndInfo end = _Dialogues[ContextUUID].End[to];
+        EndInfo end = null;
+        if (_Dialogues.TryGetValue(ContextUUID, out DialoguesConfig dialog)) {
+            dialog.End.TryGetValue(to, out end);
+        }
         if (end == null) {
             Debug.LogError("ConfigInstance GetEndInfo Error.ContextUUID:" + ContextUUID + " to:" + to);
             return null;
@@ -197,7 +200,7 @@ public class ConfigInstance {
     }
 
     public FriendInfoConfig GetFriendInfoConfigByUUID(string UUID) {
-        FriendInfoConfig info = _FriendInfos[UUID];
+        _FriendInfos.TryGetValue(UUID, out FriendInfoConfig info);
         if (info == null) {
             Debug.LogError("ConfigInstance GetFriendInfoConfigByUUID error!UUID:" + UUID);
             return null;

@@ -126,9 +126,9 @@ public class DialogController
     {
         localPosition = "1";
         DialogSceneTest MainDialogMaskController = GameObject.Find("Main Camera").GetComponent<DialogSceneTest>();
-        // While a DialogSceneTest on Main Camera is enabled, the static IS_LOOP latches true.
-        // Every later call then returns here without notifying GameManager.
-        if (IS_LOOP || (MainDialogMaskController != null && MainDialogMaskController.enabled == true))
+        // While a DialogSceneTest on Main Camera is enabled, IS_LOOP is true and the call returns
+        // here without notifying GameManager.
+        if (MainDialogMaskController != null && MainDialogMaskController.enabled == true)
         {
             IS_LOOP = true;
             return;

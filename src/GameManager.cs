@@ -65,7 +65,7 @@ public class GameManager
         {
             return null;
         }
-        FileStream file = File.Open(SavePath, FileMode.Open);
+        using FileStream file = File.Open(SavePath, FileMode.Open);
         Debug.Log("加载存档" + SavePath);
         Player loadPlayer = (Player)bf.Deserialize(file);
         file.Close();
@@ -643,7 +643,7 @@ public class GameManager
 
     public bool UnlockLevelAvatar(AvatarConfig newUnlock)
     {
-        if (player.Avatars.IndexOf(newUnlock.UUID) > 0)
+        if (player.Avatars.IndexOf(newUnlock.UUID) >= 0)
         {           
             return false;
         }
@@ -902,7 +902,7 @@ public class GameManager
 
             if (enoughEnergy && nextDialogue != null)
             {
-                Instance.dialog.Init(nextDialogue, DialogueEnum.MAINLEVEL_DIALOGUE, Instance.player.MainLevel + 1, "");
+                Instance.dialog.Init(nextDialogue, DialogueEnum.MAINLEVEL_DIALOGUE, isGoodEnd ? Instance.player.MainLevel + 1 : currentLevel, "");
                 GameObject.Find("Dialog").GetComponent<Dialog>().Init();
             }
             else if (nextDialogue != null)//体力值不够

@@ -150,7 +150,7 @@ public class LevelController : MonoBehaviour
 		float transformDifference = 1920.0f / height;
 		width = (int)(width * transformDifference);
 		//根据关卡总个数，计算出每一个关卡的旋转角度，生成圆圈数据
-		int itemNum = Mathf.CeilToInt (48785 / width);
+		int itemNum = Mathf.CeilToInt (48785f / width);
 		Circle circle = new Circle {
 			circleCenter = GameObject.FindGameObjectWithTag (Tags.CircleCenter).transform,
 			radius = 1700,

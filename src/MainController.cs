@@ -21,12 +21,12 @@ public class MainController : MonoBehaviour
 
     string assetFile = "android";
 
-    IEnumerator ReadyScene()
+    IEnumerator ReadyScene(bool offline = false)
     {
         string httpVersionPath = null;
         string localVersionPath = null;
 
-        if (Application.internetReachability == NetworkReachability.NotReachable)
+        if (offline || Application.internetReachability == NetworkReachability.NotReachable)
         {
             Debug.Log("无网络进入 默认资源处理");
             if (!Directory.Exists(ResourceInstance.Instance.AssetRoot))
@@ -49,13 +49,20 @@ public class MainController : MonoBehaviour
 
         yield return downloadToWritePath("version.json", HTTP_ASSET_URL + "/" + versionStr + "/" + assetFile, Application.persistentDataPath);
 
+        if (!File.Exists(httpVersionPath))
+        {
+            //版本文件下载失败，按无网络处理
+            yield return ReadyScene(true);
+            yield break;
+        }
+
         if (File.Exists(localVersionPath))
         {
-            StreamReader LocalJstrReader = new StreamReader(localVersionPath);
+            using StreamReader LocalJstrReader = new StreamReader(localVersionPath);
             Dictionary<string, string> localHashs = LitJson.JsonMapper.ToObject<Dictionary<string, string>>(LocalJstrReader);
             LocalJstrReader.Close();
 
-            StreamReader HttpJstrReader = new StreamReader(httpVersionPath);
+            using StreamReader HttpJstrReader = new StreamReader(httpVersionPath);
             Dictionary<string, string> httpHashs = LitJson.JsonMapper.ToObject<Dictionary<string, string>>(HttpJstrReader);
             HttpJstrReader.Close();
 
@@ -91,6 +98,7 @@ public class MainController : MonoBehaviour
         {
             //重新加载资源
             yield return ReloadAsset();
+            yield break;
         }
         File.Delete(httpVersionPath);
         LoadResource();
@@ -104,7 +112,7 @@ public class MainController : MonoBehaviour
             }
             File.Copy(httpVersionPath, localVersionPath);
             File.Delete(httpVersionPath);
-            yield return loadByHttp();
+            yield return loadByHttp(LitJson.JsonMapper.ToObject<Dictionary<string, string>>(File.ReadAllText(localVersionPath))["Game.zip"]);
         }
     }
 
@@ -142,18 +150,18 @@ public class MainController : MonoBehaviour
         yield return null;
     }
 
-    IEnumerator loadByHttp()
+    IEnumerator loadByHttp(string md5 = null)
     {
         Debug.Log("load by Http ,version:" + versionStr);
 
         string writePath = Application.persistentDataPath;
 
-        yield return downloadToWritePath("Game.zip", HTTP_ASSET_URL + "/" + versionStr + "/" + assetFile, writePath);
+        yield return downloadToWritePath("Game.zip", HTTP_ASSET_URL + "/" + versionStr + "/" + assetFile, writePath, null, md5);
 
         ZipWrapper.UnzipFile(writePath + "/Game.zip", writePath + "/Game", "ZIP_PASSWORD_PLACEHOLDER", new UnZipCallbackContext(onUnZipFinished));
     }
 
-    IEnumerator downloadToWritePath(string assetName, string httpRoot, string writePath, Action callback = null)
+    IEnumerator downloadToWritePath(string assetName, string httpRoot, string writePath, Action callback = null, string md5 = null)
     {
         Debug.Log("下载文件:" + httpRoot + "/" + assetName);
 
@@ -165,14 +173,18 @@ public class MainController : MonoBehaviour
                     Debug.LogError("MainController加载资源失败");
                     return;
                 }
+                //统计md5值，与版本文件里的不符则不写入
+                if (md5 != null && MD5Util.BuildFileMd5(request.downloadHandler.data) != md5)
+                {
+                    Debug.LogError("md5校验失败:" + assetName);
+                    return;
+                }
                 //创建文件夹，写入资源
                 if (!Directory.Exists(writePath))
                 {
                     Directory.CreateDirectory(writePath);
                 }
                 File.WriteAllBytes(writePath + "/" + assetName, request.downloadHandler.data);
-                //统计md5值
-                MD5Util.BuildFileMd5(request.downloadHandler.data);
             }, loadingProgress);
 
         if (callback != null)
@@ -210,6 +222,8 @@ public class MainController : MonoBehaviour
         else
         {
             Debug.Log("解压失败，不加载资源");
+            //下次启动重新下载
+            File.Delete(Application.persistentDataPath + "/localVersion.json");
         }
     }
 

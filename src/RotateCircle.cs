@@ -86,7 +86,7 @@ public class RotateCircle : MonoBehaviour
     }
     /// <summary>
     /// Every frame the sun spins 1 degree, so its speed follows frame rate. Every other level gets
-    /// its unlocked or locked texture and scale 1 back and loses its sun.
+    /// its unlocked or locked texture and scale 1 back, where it lacks them, and loses its sun.
     /// </summary>
     void UpdateLevelShow()
     {
@@ -114,7 +114,10 @@ public class RotateCircle : MonoBehaviour
                     DataBind(noExistTex, level);
                 }
 
-                iTween.ScaleTo(level, iTween.Hash("scale", (Vector3.one), "easeType", iTween.EaseType.linear, "time", 0.2f));
+                if (level.transform.localScale != Vector3.one)
+                {
+                    iTween.ScaleTo(level, iTween.Hash("scale", (Vector3.one), "easeType", iTween.EaseType.linear, "time", 0.2f));
+                }
 
                 if (empty.transform.Find("Sun"))
                 {
@@ -131,6 +134,12 @@ public class RotateCircle : MonoBehaviour
     /// <param name="level"></param>
     void DataBind(Texture2D texture2D, GameObject level)
     {
+        //已显示这张贴图时不再新建sprite
+        Sprite shown = level.GetComponent<UnityEngine.UI.Image>().sprite;
+        if (shown != null && shown.texture == texture2D)
+        {
+            return;
+        }
         var temp = Sprite.Create(texture2D, new Rect(0, 0, texture2D.width, texture2D.height), new Vector2(0.5f, 0.5f));
         level.GetComponent<UnityEngine.UI.Image>().sprite = temp;
     }

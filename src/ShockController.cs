@@ -16,8 +16,8 @@ public class ShockController : MonoBehaviour
 
     public void setVibrator()
     {
-        AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
         // Calls a method named setVibrator on the current Android activity through JNI.
         jo.Call("setVibrator");
     }

@@ -97,6 +97,8 @@ public class SignInController : MonoBehaviour
     {
         if (index > 6) return;
         GenerateMask(index);
+        // 今天的奖励只领一次
+        rewardButtons[index].interactable = false;
         // Increments whatever index was clicked. This relies on only button signNum being
         // interactable.
         signNum++;

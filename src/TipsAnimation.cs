@@ -17,9 +17,12 @@ public class TipsAnimation : MonoBehaviour {
 
     public void InitTip(string text)
     {
-        // Only one message is stored. Two calls within 0.5 s both show the later text.
-        this.message = text;
-        Invoke("doInit", 0.5f);
+        // Each call keeps its own text until its tip shows.
+        StartCoroutine(DelayToInvoke.DelayToInvokeDo(() =>
+        {
+            this.message = text;
+            doInit();
+        }, 0.5f));
     }
 
     private void doInit()

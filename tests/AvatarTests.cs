@@ -109,7 +109,7 @@ public class AvatarTests
         Assert.False(Locked(int.Parse(avatar.UUID)));
     }
 
-    static AutoAdsorbScrollView Pages(int count)
+    static AutoAdsorbScrollView Pages(int count, bool horizontal = true)
     {
         return Scenes.Add<AutoAdsorbScrollView>("AvatarScroll", view =>
         {
@@ -127,6 +127,7 @@ public class AvatarTests
             view.sliderOnePageDistance = 100;
             view.sliderMultiPageDistance = 10000;
             view.sliderTime = 0.2f;
+            view.isHorizontal = horizontal;
         });
     }
 
@@ -149,6 +150,9 @@ public class AvatarTests
         Assert.Equal(0.5f, scroll.horizontalNormalizedPosition, 2);
         Assert.Equal("active", PageButton(view, 1));
         Assert.Equal("inactive", PageButton(view, 0));
+        Sprite shown = view.pages[1].GetComponent<Image>().sprite;
+        Engine.RunFrames(1);
+        Assert.Same(shown, view.pages[1].GetComponent<Image>().sprite);
 
         view.NoSlideTurnPage(5);
         Assert.Equal(1, scroll.horizontalNormalizedPosition);
@@ -165,5 +169,17 @@ public class AvatarTests
             Assert.Equal(0.5f, scroll.horizontalNormalizedPosition, 2);
             Assert.Equal("active", PageButton(view, 1));
         }
+
+        // 纵向时按上下拖动的距离翻页
+        view = Pages(3, false);
+        scroll = view.GetComponent<ScrollRect>();
+        Engine.RunFrames(1);
+        Input.mousePosition = new Vector3(0, 500, 0);
+        view.OnBeginDrag(null);
+        scroll.verticalNormalizedPosition = 0.6f;
+        Input.mousePosition = new Vector3(0, 300, 0);
+        view.OnEndDrag(null);
+        Engine.RunFrames(120);
+        Assert.Equal(0.5f, scroll.verticalNormalizedPosition, 2);
     }
 }

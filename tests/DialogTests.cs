@@ -127,6 +127,11 @@ public class DialogTests
         Click().Button_Click();
         Assert.Equal(0, gm.player.MainLevel);
         Assert.Equal("level_1", gm.dialog.GetDialogInfo().UUID);
+
+        // 重玩已过的关卡，坏结局后仍是这一关
+        PlayToEnd(2, false, 3);
+        Click().Button_Click();
+        Assert.Equal(2, gm.dialog.GetLevel());
     }
 
     [Fact]

@@ -44,6 +44,9 @@ public class HomeTests
             Assert.Equal(i <= 3, level.unLock);
         }
         Assert.Equal("4", Level(3).transform.Find("Level_Text").GetComponent<Text>().text);
+        Sprite shown = Level(2).GetComponent<Image>().sprite;
+        Engine.RunFrames(1);
+        Assert.Same(shown, Level(2).GetComponent<Image>().sprite);
 
         Assert.Null(Click(4));
         Assert.Equal("关卡未解锁", Scenes.Tip());

@@ -36,6 +36,7 @@ public class SignInAndMenuTests
 
         signIn.OnButtonClickToGetReward(0);
         Assert.Equal(50, gm.player.Charm);
+        Assert.False(Day(0).GetComponent<Button>().interactable);
         Assert.NotNull(Day(0).transform.Find("mask1"));
         Player saved = gm.LoadSave();
         Assert.Equal(1, saved.signNum);

@@ -75,6 +75,25 @@ public class StartTests
             File.WriteAllText(TestGame.SaveDir + "/localVersion.json", "{}");
             Assert.Equal("dialog", TestStart.Run(url));
             Assert.Equal(3, server.Requests(ZipPath));
+
+            // Game 文件夹缺失时重新下载，资源只加载一次
+            Directory.Delete(ResourceInstance.Instance.AssetRoot, true);
+            Assert.Equal("dialog", TestStart.Run(url));
+            Assert.Equal(4, server.Requests(ZipPath));
+            Assert.Single(Debug.Logs.FindAll(log => log == "load Resource"));
+
+            // 与 version.json 的 md5 不符的 Game.zip 不解压，下次启动再下载
+            string md5 = server.ZipMd5;
+            server.ZipMd5 = "0123456789abcdef0123456789abcdef";
+            Assert.Null(TestStart.Run(url));
+            Assert.Null(TestStart.Run(url));
+            Assert.Equal(6, server.Requests(ZipPath));
+            server.ZipMd5 = md5;
+            Assert.Equal("dialog", TestStart.Run(url));
+
+            // 服务器连不上时用已有的资源
+            server.Stop();
+            Assert.Equal("dialog", TestStart.Run(url));
         }
         finally
         {

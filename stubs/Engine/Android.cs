@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class AndroidJavaObject
+    public class AndroidJavaObject : System.IDisposable
     {
         /// <summary>Stand-in state: how many times each method name was called.</summary>
         public static readonly Dictionary<string, int> CallCounts = new Dictionary<string, int>();
@@ -17,6 +17,9 @@ namespace UnityEngine
         {
             CallCounts[methodName] = CallCounts.GetValueOrDefault(methodName) + 1;
         }
+
+        /// <summary>Nothing is held by the stand-in.</summary>
+        public void Dispose() { }
 
         /// <summary>An AndroidJavaObject for T = AndroidJavaObject, otherwise default(T).</summary>
         public T GetStatic<T>(string fieldName)

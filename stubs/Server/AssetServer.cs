@@ -46,8 +46,9 @@ public class AssetServer
 
     public int Port { get; private set; }
 
-    /// <summary>Lower-case hex MD5 of the served Game.zip (null before Start).</summary>
-    public string ZipMd5 { get { return zipMd5; } }
+    /// <summary>Lower-case hex MD5 of the served Game.zip (null before Start), as version.json
+    /// gives it; set after Start, version.json gives that value instead.</summary>
+    public string ZipMd5 { get { return zipMd5; } set { zipMd5 = value; } }
 
     /// <summary>Copy of the stat query strings received, oldest first (without the leading '?').</summary>
     public List<string> Stats
