@@ -22,7 +22,7 @@ public class AdvertisementController : MonoBehaviour
         GameObject ad = new GameObject();
         DontDestroyOnLoad(ad);
         egretAd = ad.AddComponent<EgretAd>();
-        egretAd.Init(1, 5);
+        egretAd.Init(1, EgretGameChannel.ChannelId);
     }
 
     public void ShowRewardAd(string label)

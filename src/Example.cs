@@ -15,7 +15,7 @@ public class Example : MonoBehaviour
         // object.
         egretAd = gameObject.AddComponent<EgretAd>();
         // Must run before any Show call, since every method below calls into egretAd.
-        egretAd.Init(1, 5);
+        egretAd.Init(1, EgretGameChannel.ChannelId);
         Debug.Log("EgretAd");
         Debug.Log(SystemInfo.deviceUniqueIdentifier);
     }
