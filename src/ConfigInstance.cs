@@ -123,9 +123,7 @@ public class ConfigInstance {
     /// StreamReader.
     /// </summary>
     public TextReader GetTextReader(string url) {
-        TextReader read;
-        read = new StreamReader(url);
-        return read;
+        return new StreamReader(url);
     }
 
     public DialoguesConfig GetDialogueByUUID(string UUID) {
@@ -238,9 +236,9 @@ public class ConfigInstance {
             // Sorts ascending by the numeric Condition.Value. A non-integer value throws
             // FormatException.
             LevelAvatars.Sort(delegate(AvatarConfig a, AvatarConfig b) {
-                int lb = int.Parse(a.Condition.Value);
-                int la = int.Parse(b.Condition.Value);
-                return lb - la;
+                int la = int.Parse(a.Condition.Value);
+                int lb = int.Parse(b.Condition.Value);
+                return la - lb;
             });
         }
 
