@@ -86,7 +86,6 @@ public class DialogController
     {
         // Does not move the position. It reports an end only when the target is above 1000 and the
         // answer word is null or empty.
-        ContentInfo bean = dialogInfo.Content[localPosition];
         string nextLocal = dialogInfo.Content[localPosition].Answer[index].To;
         string answer = dialogInfo.Content[localPosition].Answer[index].Word;
         // 判断是否是一个对话结束,大于1000是答案位置
@@ -125,10 +124,10 @@ public class DialogController
     public void ToEnd()
     {
         localPosition = "1";
-        DialogSceneTest MainDialogMaskController = GameObject.Find("Main Camera").GetComponent<DialogSceneTest>();
+        DialogSceneTest dialogSceneTest = GameObject.Find("Main Camera").GetComponent<DialogSceneTest>();
         // While a DialogSceneTest on Main Camera is enabled, IS_LOOP is true and the call returns
         // here without notifying GameManager.
-        if (MainDialogMaskController != null && MainDialogMaskController.enabled == true)
+        if (dialogSceneTest != null && dialogSceneTest.enabled == true)
         {
             IS_LOOP = true;
             return;
