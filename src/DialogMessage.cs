@@ -42,14 +42,14 @@ public class DialogMessage : MonoBehaviour {
             isAdvertisiong = true;
             // Expects "ADV|key". The second field is looked up in the Advertising config, so text
             // without a '|' throws here.
-            string uuid = (textMsg.Split('|'))[1];
+            string uuid = textMsg.Split('|')[1];
             // An ad that has already been watched gets the overlay without its Advertising badge,
             // and tapping it only removes the overlay.
             bool isLook = GameManager.Instance.player.Advertising.IndexOf(uuid) >= 0;
-            AdvertisingConfig advIndex = ConfigInstance.Instance.Advertising[uuid];
+            AdvertisingConfig advConfig = ConfigInstance.Instance.Advertising[uuid];
             // The text is replaced by the clear image source, so this message always goes down the
             // image branch below.
-            textMsg = advIndex.ClearSource;
+            textMsg = advConfig.ClearSource;
             GameObject blurry = Instantiate(MsgImage.gameObject);
             blurry.SetActive(true);
             if (!isLook)
@@ -57,14 +57,14 @@ public class DialogMessage : MonoBehaviour {
             blurry.transform.SetParent(MsgImage.transform.parent);
             blurry.transform.localPosition = MsgImage.transform.localPosition;
             blurry.name = "blurryImage";
-            Texture2D tex = ResourceInstance.Instance.Load<Texture2D>(advIndex.BlurrySource);
+            Texture2D tex = ResourceInstance.Instance.Load<Texture2D>(advConfig.BlurrySource);
             blurry.GetComponent<Image>().sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
             RectTransform blurryRect = blurry.GetComponent<RectTransform>();
 
             Vector2 originSize = blurryRect.sizeDelta;
             // Keeps the aspect ratio at the existing width. For example, a 400x300 texture at
             // width 500 gets height 375.
-            blurryRect.sizeDelta = new Vector2(originSize.x, ((float)tex.height / (float)tex.width) * originSize.x);
+            blurryRect.sizeDelta = new Vector2(originSize.x, (float)tex.height / tex.width * originSize.x);
             blurry.GetComponent<Button>().onClick.AddListener(() =>
             {
                 if (Dialog.isDebug)
@@ -92,8 +92,7 @@ public class DialogMessage : MonoBehaviour {
                 targetMsg = leftMsg;
                 rightMsg.transform.parent.parent.gameObject.SetActive(false);
                 this.targetName.text = targetName;
-                Texture2D mytex = targetAvatar;
-                TargetAvatar.sprite = Sprite.Create(mytex, new Rect(0, 0, mytex.width, mytex.height), new Vector2(0.5f, 0.5f));
+                TargetAvatar.sprite = Sprite.Create(targetAvatar, new Rect(0, 0, targetAvatar.width, targetAvatar.height), new Vector2(0.5f, 0.5f));
                 InitImage(textMsg);
                 return;
             }
@@ -115,8 +114,7 @@ public class DialogMessage : MonoBehaviour {
             targetMsg = leftMsg;
             rightMsg.transform.parent.parent.gameObject.SetActive(false);
             this.targetName.text = targetName;
-            Texture2D mytex = targetAvatar;
-            TargetAvatar.sprite = Sprite.Create(mytex, new Rect(0, 0, mytex.width, mytex.height), new Vector2(0.5f, 0.5f));
+            TargetAvatar.sprite = Sprite.Create(targetAvatar, new Rect(0, 0, targetAvatar.width, targetAvatar.height), new Vector2(0.5f, 0.5f));
         }
         targetMsg.transform.parent.parent.gameObject.SetActive(true);
         InitText();
@@ -161,7 +159,7 @@ public class DialogMessage : MonoBehaviour {
         MsgImage.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
         RectTransform rect = MsgImage.GetComponent<RectTransform>();
         Vector2 originSize = rect.sizeDelta;
-        rect.sizeDelta = new Vector2(originSize.x, (float)tex.height / (float) tex.width * (float) originSize.x);
+        rect.sizeDelta = new Vector2(originSize.x, (float)tex.height / tex.width * originSize.x);
         // The list uses this height to space the following messages.
         height = rect.sizeDelta.y;
         MsgImage.GetComponent<Button>().onClick.AddListener(() =>   // 设置点击大图事件
@@ -171,21 +169,21 @@ public class DialogMessage : MonoBehaviour {
             if (Dialog.isImageBackgroundAlphaUpdate)
                 return;
 
-            GameObject mySmallImage = Instantiate(MsgImage.gameObject);
-            mySmallImage.name = "BigImage";
+            GameObject bigImage = Instantiate(MsgImage.gameObject);
+            bigImage.name = "BigImage";
 
             // 为大图初始化位置，先把已有的大图->设定成父节点
             canvasImage.SetActive(true);
-            mySmallImage.transform.SetParent(canvasImage.transform);
+            bigImage.transform.SetParent(canvasImage.transform);
 
-            RectTransform imageRect = mySmallImage.GetComponent<RectTransform>();
+            RectTransform imageRect = bigImage.GetComponent<RectTransform>();
 
             // 设定轴心点，为了做动画，拿到开始的轴心点
             Vector2 originPivot = imageRect.pivot;
             // 为了对齐显示区域的目标状态，移动轴心点,先设定中心位置
             imageRect.anchorMin = imageRect.anchorMax = imageRect.pivot = Vector2.one * 0.5f;
             // The copy starts at the tapped image's world position, so the zoom grows out of it.
-            mySmallImage.transform.position = MsgImage.transform.position;
+            bigImage.transform.position = MsgImage.transform.position;
             
             float width = imageRect.rect.size.x;
             // 计算偏移
@@ -213,11 +211,11 @@ public class DialogMessage : MonoBehaviour {
             width = imageRect.rect.size.x;
             deltaPivot = imageRect.pivot - originPivot;
             imageRect.anchoredPosition += deltaPivot * width * imageRect.localScale.x;
-            iTween.ScaleTo(mySmallImage, iTween.Hash("scale", Vector3.one * scale, "easetype", iTween.EaseType.linear, "time", 0.2f));
+            iTween.ScaleTo(bigImage, iTween.Hash("scale", Vector3.one * scale, "easetype", iTween.EaseType.linear, "time", 0.2f));
             Dialog.isImageBackgroundAlphaUpdate = true;
             Dialog.targetAlpha = 1;
             // The enlarged copy loses its Button so that tapping it cannot open another copy.
-            Destroy(mySmallImage.GetComponent<Button>());
+            Destroy(bigImage.GetComponent<Button>());
         }
             );
     }
