@@ -127,7 +127,7 @@ public class MainController : MonoBehaviour
     void Start()
     {
         Debug.Log("调用 加载广告");
-        loader = base.gameObject.GetComponent<ResourceLoader>();
+        loader = gameObject.GetComponent<ResourceLoader>();
 
         assetFile = "android";
         StartCoroutine(ReadyScene());
@@ -235,8 +235,7 @@ public class MainController : MonoBehaviour
         loadingProgress.size = 1f;
         Debug.Log("load Resource");
 
-        string platString = "Windows";
-        platString = "Android";
+        string platString = "Android";
 
         AssetItem[] loadItems = new AssetItem[] {
             new AssetItem() {
@@ -250,7 +249,7 @@ public class MainController : MonoBehaviour
         };
         try
         {
-            base.gameObject.GetComponent<ResourceLoader>().loadAssets(loadItems, () =>
+            gameObject.GetComponent<ResourceLoader>().loadAssets(loadItems, () =>
                 {
                     string resJson = ResourceInstance.Instance.ResourceMap["resdescribe.json"].ToString();
                     ResourceInstance.Instance.loadDescribeJson(resJson);
