@@ -61,11 +61,11 @@ public class EgretGameStateDetection : MonoBehaviour {
     /// <returns></returns>
     protected IEnumerator SendPostStat() {
 
-        string nRandomId = SystemInfo.deviceUniqueIdentifier;
+        string deviceId = SystemInfo.deviceUniqueIdentifier;
         // Reports level 0 until a player exists.
         int level = GameManager.Instance.player != null ? GameManager.Instance.player.MainLevel : 0;
 
-        string url = string.Format(HTTP_STAT_URL + "/stat?chanId={0}&act=login&uId={1}&num=1&gameId=1&level={2}", EgretGameChannel.ChannelId, nRandomId, level);
+        string url = string.Format(HTTP_STAT_URL + "/stat?chanId={0}&act=login&uId={1}&num=1&gameId=1&level={2}", EgretGameChannel.ChannelId, deviceId, level);
         Debug.Log("### LoginStateDetection  :" + url);
         UnityWebRequest request = new UnityWebRequest(url, "POST");
         request.downloadHandler = new DownloadHandlerBuffer();
