@@ -140,18 +140,15 @@ public class RotateCircle : MonoBehaviour
         {
             return;
         }
-        var temp = Sprite.Create(texture2D, new Rect(0, 0, texture2D.width, texture2D.height), new Vector2(0.5f, 0.5f));
-        level.GetComponent<UnityEngine.UI.Image>().sprite = temp;
+        level.GetComponent<UnityEngine.UI.Image>().sprite = Sprite.Create(texture2D, new Rect(0, 0, texture2D.width, texture2D.height), new Vector2(0.5f, 0.5f));
     }
 
     void CalculateRotationValue(float rotateValue)
     {
         // Caps one drag step, not the total angle. E.g. max level 10, middle 6 and eachAngle 30
         // give max(8, 4)*30 = 240 degrees.
-        var d1 = GetMiddleMaxLevel() - 2;
-        var d2 = middleLevelIndex - 2;
         //edge value
-        float edgeValue = Mathf.Max(d1, d2) * LevelController.eachAngle;
+        float edgeValue = Mathf.Max(GetMiddleMaxLevel() - 2, middleLevelIndex - 2) * LevelController.eachAngle;
 
 
         if (Mathf.Abs(rotateValue) > edgeValue)
@@ -302,10 +299,7 @@ public class RotateCircle : MonoBehaviour
     {
         // The furthest level the wheel may centre on. E.g. currentLevel 40 and totalLevelNum 30
         // give 27.
-        int d1 = LevelController.currentLevel;
-        int d2 = LevelController.totalLevelNum - 3;
-
-        return Mathf.Min(d1, d2);
+        return Mathf.Min(LevelController.currentLevel, LevelController.totalLevelNum - 3);
     }
 
     public void OnMouseDown()
