@@ -154,16 +154,16 @@ public class AutoAdsorbScrollView : MonoBehaviour, IBeginDragHandler, IEndDragHa
         {
             if (Mathf.Abs(dragDistance) >= sliderOnePageDistance && Mathf.Abs(dragDistance) < sliderMultiPageDistance)
             {
-                float tempHNormalizedPosition;
+                float normalizedPosition;
                 if (isHorizontal)
                 {
-                    tempHNormalizedPosition = scrollRect.horizontalNormalizedPosition;
+                    normalizedPosition = scrollRect.horizontalNormalizedPosition;
                 }
                 else
                 {
-                    tempHNormalizedPosition = scrollRect.verticalNormalizedPosition;
+                    normalizedPosition = scrollRect.verticalNormalizedPosition;
                 }
-                FindNearlyPage(tempHNormalizedPosition);
+                FindNearlyPage(normalizedPosition);
             }
             //the drag distance outside sliderMultiPageDistance, left drag or right drag ,go to the start page or end page
             else if (Mathf.Abs(dragDistance) >= sliderMultiPageDistance)
@@ -186,16 +186,16 @@ public class AutoAdsorbScrollView : MonoBehaviour, IBeginDragHandler, IEndDragHa
             //the drag distance outside sliderOnePageDistance
             if (Mathf.Abs(dragDistance) >= sliderOnePageDistance)
             {
-                float tempHNormalizedPosition;
+                float normalizedPosition;
                 if (isHorizontal)
                 {
-                    tempHNormalizedPosition = scrollRect.horizontalNormalizedPosition;
+                    normalizedPosition = scrollRect.horizontalNormalizedPosition;
                 }
                 else
                 {
-                    tempHNormalizedPosition = scrollRect.verticalNormalizedPosition;
+                    normalizedPosition = scrollRect.verticalNormalizedPosition;
                 }
-                FindNearlyPage(tempHNormalizedPosition);
+                FindNearlyPage(normalizedPosition);
 
                 //当只显示的一个页的情况下，往左滑动，当前页的值一直小于0，要避免这种情况
                 if (curPage < 0)
@@ -336,17 +336,17 @@ public class AutoAdsorbScrollView : MonoBehaviour, IBeginDragHandler, IEndDragHa
 
 
 
-    void FindNearlyPage(float tempHorizontalNormalizedPosition)
+    void FindNearlyPage(float normalizedPosition)
     {
-        float tempOffset = Mathf.Abs(pageNomalizedPostions[0] - tempHorizontalNormalizedPosition);
+        float minOffset = Mathf.Abs(pageNomalizedPostions[0] - normalizedPosition);
         for (int Index = 0; Index < totalPage; Index++)
         {
 
-            float ttOffset = Mathf.Abs(pageNomalizedPostions[Index] - tempHorizontalNormalizedPosition);
+            float offset = Mathf.Abs(pageNomalizedPostions[Index] - normalizedPosition);
             // The <= comparison means that on an exact tie between two pages, the later page wins.
-            if (ttOffset <= tempOffset)
+            if (offset <= minOffset)
             {
-                tempOffset = ttOffset;
+                minOffset = offset;
                 curPage = Index;
 
             }
