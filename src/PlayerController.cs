@@ -48,9 +48,9 @@ public class PlayerController : MonoBehaviour
         {
             // The mask starts at the progress last shown (GameManager.Instance.boxProgress), as a
             // share of one box cycle. UpdateBox then grows it toward player.boxProgress.
-            float a = GameManager.Instance.boxProgress % (Const.ADV_NEED_LEVELNUM) / (Const.ADV_NEED_LEVELNUM);
+            float shownProgress = GameManager.Instance.boxProgress % (Const.ADV_NEED_LEVELNUM) / (Const.ADV_NEED_LEVELNUM);
             RectTransform boxRT = BoxMask.GetComponent<RectTransform>();
-            boxRT.sizeDelta = new Vector2(boxRT.rect.width * (a), boxRT.rect.height);
+            boxRT.sizeDelta = new Vector2(boxRT.rect.width * shownProgress, boxRT.rect.height);
             isUpdateBox = true;
         }
         UpdateCharm();
@@ -113,8 +113,8 @@ public class PlayerController : MonoBehaviour
         int diffValue = nextFriendLevel - GameManager.Instance.player.MainLevel;
 
 
-        string enQuan = "<color=white>";
-        string allText = "再过" + diffValue + "关后可以遇见" + enQuan + GameManager.Instance.friendManager.friends[nextFriendIndex].NickName + "</color>";
+        string whiteColor = "<color=white>";
+        string allText = "再过" + diffValue + "关后可以遇见" + whiteColor + GameManager.Instance.friendManager.friends[nextFriendIndex].NickName + "</color>";
 
         // The text is assigned only when it changes, so the layout is not rebuilt on every call.
         if (nextFriendText.text != allText)
