@@ -355,8 +355,7 @@ public class FriendController : MonoBehaviour
                     int count = int.Parse(value) - GameManager.Instance.player.MainLevel;
                     // Interactable once MainLevel is at least the required level, e.g. required 5
                     // at level 5 gives a count of 0 and unlocks.
-                    int isActivity = count > 0 ? 0 : 1;
-                    isInteract = isActivity != 0 ;
+                    isInteract = count <= 0;
                     break;
                 //好友好感度
                 case FriendConditionEnum.FAVOR:
@@ -371,10 +370,9 @@ public class FriendController : MonoBehaviour
                     }
                     break;
                 case FriendConditionEnum.AVATAR_VALUE:
-                    int haveCount = int.Parse(value);
+                    int needCount = int.Parse(value);
                     // Interactable once the avatar count reaches the required value.
-                    int activtiy = haveCount > GameManager.Instance.player.Avatars.Count ? 0 : 1;
-                    isInteract = activtiy != 0;
+                    isInteract = needCount <= GameManager.Instance.player.Avatars.Count;
                     break;
                 case FriendConditionEnum.CHARM:
                     break;
