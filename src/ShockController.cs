@@ -10,7 +10,7 @@ public class ShockController : MonoBehaviour
 {
 
     private bool openShock;
-    private int originalInt;
+    private int shockValue;
     List<Button> buttons = new List<Button>();
     GameObject[] gameObjects;
 
@@ -46,7 +46,7 @@ public class ShockController : MonoBehaviour
         }
 
         // Rescans only when the stored value changes, e.g. after ShockControl in MenuController.
-        if (originalInt == PlayerPrefs.GetInt("shock"))
+        if (shockValue == PlayerPrefs.GetInt("shock"))
         {
             return;
         }
@@ -56,8 +56,8 @@ public class ShockController : MonoBehaviour
 
     private void UpdateSwitch()
     {
-        // GetInt yields 0 for a missing key, so originalInt is 0 until the key is first written.
-        originalInt = PlayerPrefs.GetInt("shock");
+        // GetInt yields 0 for a missing key, so shockValue is 0 until the key is first written.
+        shockValue = PlayerPrefs.GetInt("shock");
             
         if (!PlayerPrefs.HasKey("shock"))
         {
